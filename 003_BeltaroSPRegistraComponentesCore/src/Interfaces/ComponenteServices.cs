@@ -1,0 +1,124 @@
+namespace Beltaro.SP.RegistraComponentes.Core.Interfaces
+{
+    using System;
+    using Util;
+    using Model;
+    using System.Reflection;
+
+    /// <summary>
+    /// Contem todos os metodos que deverão ser implementados pelos Comnponentes do sericePack.
+    /// </summary>
+    public abstract class ComponenteServices
+    {
+        public Ambiente Ambiente = new Ambiente();
+        private Logger log = new Logger(isLogModuleActive: false);
+
+        /// <summary>
+        /// Each instance re-reads the settings and the JSON. On failure the field keeps a new
+        /// Ambiente with every property null, and no error is raised.
+        /// </summary>
+        protected ComponenteServices()
+        {
+            var retorno = Ambiente.RetornarPropriedadesDoAmbiente();
+
+            if (retorno.Resultado)
+            {
+                Ambiente = retorno.Ambiente;
+            }
+        }
+
+        /// <summary>
+        /// Copia o DLL.
+        /// </summary>
+        /// <param name="dll">Objeto que contém as informações sobre a comonente .dll.</param>
+        /// <exception cref="Exception">pode lanca uma excessão caso não for possivel copiar o .dll.</exception>
+
+        public ComponenteServicePackResult Copiar(dynamic dll)
+        {
+            var result = new ComponenteServicePackResult();
+            result.Resultado = true;
+            result.ComponenteServicePack = this;
+            // Copiar always overwrites the item's Ambiente, whereas ExecutarAcao fills it only
+            // when it is null.
+            dll.Ambiente = Ambiente;
+            try
+            {
+                FileUtil.CopiarArquivo(dll);
+            }
+            catch (Exception ex)
+            {
+                ex = new Exception($"Não foi possível executar a Acão devido ao seguinte erro: {ex.Message}.");
+                result.Resultado = false;
+                result.MensagemErro = ex.GetExceptionMessages();
+                log.Error(result.MensagemErro[0].ToString());
+            }
+
+          return result;
+        }
+    
+        /// <summary>
+        /// Deleta o DLL.
+        /// </summary>
+        /// <param name="dll">Objeto que contém as informações sobre a comonente .dll.</param>
+        /// <exception cref="Exception">pode lanca uma excessão caso não for possivel deletear o .dll.</exception>
+        public void Deletar(dynamic dll)
+        {
+            throw new NotImplementedException("Este método ainda não foi implementado.");
+        }
+        
+        /// <summary>
+        /// Executa a Acão da Instalação.
+        /// </summary>
+        /// <param name="objeto">Objeto que gera uma Acao.</param>
+        /// <exception cref="Exception">pode lanca uma excessão caso não for possivel gerar a Acão solicitada.</exception>
+        public ComponenteServicePackResult ExecutarAcao(dynamic objeto)
+        {
+            // This line is outside the try, so an object without Ambiente or Acao throws a binder
+            // exception to the caller.
+            if (objeto.Ambiente == null)
+            {
+                objeto.Ambiente = Ambiente;
+            }
+
+            string acao = string.Empty;
+
+            var CsPack = new ComponenteServicePackResult
+            {
+                Resultado = true,
+                ComponenteServicePack = this
+            };
+            try
+            {
+                // Actions run in list order, and each result replaces CsPack, so only the last one
+                // is returned. Copiar reports its own failures without throwing, so a later
+                // success hides an earlier failure.
+                foreach (var acaoItem in objeto.Acao)
+                {
+                    acao = (string)acaoItem;
+
+                    if (string.IsNullOrEmpty(acao)) continue;
+
+                    var tipo = GetType();
+                    // The lookup is public and case-sensitive on the runtime type. The method must
+                    // take one argument and return ComponenteServicePackResult. An unknown name
+                    // gives null and fails at Invoke.
+                    var metodo = tipo.GetMethod(acao);
+
+                    CsPack = (ComponenteServicePackResult)metodo.Invoke(this, new object[] { objeto });
+                }
+            }
+            catch (Exception ex)
+            {
+                // Invoke wraps a method's exception in TargetInvocationException, so
+                // InnerException holds the real cause.
+                ex = new Exception($"Não foi possível executar a Acão : {acao} devido ao seguinte erro: {ex.InnerException}. Verifique se a acao informada existe no arquivo ServicePackComponentes.json");
+
+                // Actions that already ran are not undone.
+                CsPack.Resultado = false;
+                CsPack.MensagemErro = ex.GetExceptionMessages();
+            }
+
+            return CsPack;
+        }
+    }
+}

@@ -1,0 +1,48 @@
+namespace Beltaro.SP.RegistraComponentes.Core.Util
+{
+  using System;
+  using System.IO;
+  using System.Reflection;
+
+  public class JsonUtil
+  {
+    /// <summary>
+    /// Obtem o caminho do arquivo json ServicePackComponentes.json
+    /// </summary>
+    public static string ArquivoJson()
+    {
+      string directory = AppDomain.CurrentDomain.BaseDirectory;
+
+      // The existence check is for the exact name, but the loop below reads the first file whose
+      // name merely ends with it, which may be a different file.
+      if (!File.Exists($"{directory}\\ServicePackComponentes.json"))
+        throw new FileNotFoundException($"O arquivo .json com as configurações dos componentes não foi encontrado no diretório: {directory}. Verifique.");
+
+      try
+      {
+        var asm = Assembly.GetExecutingAssembly();
+
+        // Returns on the first match; enumeration order decides which file wins when several
+        // match.
+        foreach (var file in Directory.EnumerateFiles(directory, "*ServicePackComponentes.json"))
+        {
+          return File.ReadAllText(file);
+        }
+      }
+      catch (Exception ex)
+      {
+        log.Error($"O arquivo .json com as configurações dos componentes não foi encontrado no diretório: {directory} .Verifique." + ex.Message);
+        throw new FileNotFoundException($"O arquivo .json com as configurações dos componentes não foi encontrado no diretório: {directory} .Verifique." + ex.Message);
+      }
+
+      // Reached only if the enumeration yields nothing.
+      return null;
+    }
+
+    /// <summary>
+    /// Each JsonUtil load creates a Logger with append false, which rewrites the log file with only
+    /// its header line.
+    /// </summary>
+    public static Logger log = new Logger();
+  }
+}

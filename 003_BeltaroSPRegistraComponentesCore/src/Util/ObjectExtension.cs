@@ -48,7 +48,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.Util
       return FromHierarchy(source, nextItem, s => s != null);
     }
 
-    public static string GetaAllMessages(Exception exception)
+    public static string GetaAllMessages(this Exception exception)
     {
       var messages = exception.FromHierarchy(ex => ex.InnerException)
                               .Select(ex => ex.Message);
@@ -105,7 +105,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.Util
       return jsonString;
     }
 
-    public static T JsonDeserialize<T>(string jsonString)
+    public static T JsonDeserialize<T>(this string jsonString)
     {
       // Input goes through RemoverAcentos before parsing, so accented characters in string values
       // do not survive.

@@ -57,13 +57,31 @@ namespace Beltaro.SP.RegistraComponentes.Core.Interfaces
         }
     
         /// <summary>
-        /// Deleta o DLL.
+        /// Deleta o DLL do seu diretório de destino; um arquivo que não existe não é erro.
         /// </summary>
         /// <param name="dll">Objeto que contém as informações sobre a comonente .dll.</param>
-        /// <exception cref="Exception">pode lanca uma excessão caso não for possivel deletear o .dll.</exception>
-        public void Deletar(dynamic dll)
+        /// <returns>Resultado false com a mensagem caso não for possivel deletar o .dll.</returns>
+        public ComponenteServicePackResult Deletar(dynamic dll)
         {
-            throw new NotImplementedException("Este método ainda não foi implementado.");
+            var result = new ComponenteServicePackResult();
+            result.Resultado = true;
+            result.ComponenteServicePack = this;
+            dll.Ambiente = Ambiente;
+            try
+            {
+                string caminhoDestino = FileUtil.RetornarCaminhoCompletoComponente(dll.Nome, dll.CaminhoDestino, dll.Ambiente);
+                if (FileUtil.ArquivoExiste(caminhoDestino))
+                    System.IO.File.Delete(caminhoDestino);
+            }
+            catch (Exception ex)
+            {
+                ex = new Exception($"Não foi possível executar a Acão devido ao seguinte erro: {ex.Message}.");
+                result.Resultado = false;
+                result.MensagemErro = ex.GetExceptionMessages();
+                log.Error(result.MensagemErro[0].ToString());
+            }
+
+            return result;
         }
         
         /// <summary>

@@ -131,13 +131,13 @@ namespace Beltaro.SP.RegistraComponentes.Core.Model
                     // C:\App\ServicePack.
                     AppSettingUtil.AddUpdateAppSettings("ServicePackDir", Path.Combine(RegistryUtil.LerChaveRegistry(DEFAULT_DIRECTORY, ApplicationName), SERVICE_PACK));
 
-                    if (ApplicationName.ToUpper() == "LINXPOS")
+                    if (ApplicationName.ToUpper() == "BELTAROPOS")
                     {
                         // Plain concatenation works because the folder constants begin with a
                         // backslash.
                         AppSettingUtil.AddUpdateAppSettings("CommonFilesBeltaroPosDir", CommonFilesx86() + LINXPOS);
                     }
-                    else if (ApplicationName.ToUpper() == "LINXPOWS")
+                    else if (ApplicationName.ToUpper() == "BELTAROPOWS")
                     {
                         AppSettingUtil.AddUpdateAppSettings("CommonFilesBeltaroPosDir", CommonFilesx86() + BeltaroPOWS);
                     }

@@ -71,9 +71,9 @@ namespace Beltaro.SP.RegistraComponentes.Core.TiposComponentesServicePack
                                 break;
                             }
                         }
-                        // Also reached when the unregister step failed, so the registry can end up
-                        // marked ".T." while Resultado is false.
-                        AtualizarComponenteNoRegistroDoWindows(dll, true);
+                        // Also reached when the unregister step failed, so the registry records
+                        // the outcome that Resultado holds.
+                        AtualizarComponenteNoRegistroDoWindows(dll, componenteResult.Resultado);
                         break;
                     case "REGSVR32":
                         // regsvr32 results are not checked; the registry is always marked

@@ -22,18 +22,7 @@ namespace Beltaro.Testes
 
         private static string Executar(string assembly, string tipo, params string[] args)
         {
-            var saidaOriginal = Console.Out;
-            var saida = new StringWriter();
-            Console.SetOut(saida);
-            try
-            {
-                Assembly.Load(assembly).GetType(tipo).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { args });
-            }
-            finally
-            {
-                Console.SetOut(saidaOriginal);
-            }
-            return saida.ToString();
+            return ServicePack.Console(() => Assembly.Load(assembly).GetType(tipo).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { args }));
         }
 
         private static string Gzip(params string[] args) => Executar("CodeDecoderGzip", "CodeDecoderGzip.Program", args);

@@ -107,9 +107,8 @@ namespace Beltaro.SP.RegistraComponentes.Core.Interfaces
             };
             try
             {
-                // Actions run in list order, and each result replaces CsPack, so only the last one
-                // is returned. Copiar reports its own failures without throwing, so a later
-                // success hides an earlier failure.
+                // Actions run in list order. Copiar reports its own failures without throwing, so
+                // CsPack keeps the first failed result and a later success does not hide it.
                 foreach (var acaoItem in objeto.Acao)
                 {
                     acao = (string)acaoItem;
@@ -122,7 +121,9 @@ namespace Beltaro.SP.RegistraComponentes.Core.Interfaces
                     // gives null and fails at Invoke.
                     var metodo = tipo.GetMethod(acao);
 
-                    CsPack = (ComponenteServicePackResult)metodo.Invoke(this, new object[] { objeto });
+                    var resultadoAcao = (ComponenteServicePackResult)metodo.Invoke(this, new object[] { objeto });
+                    if (CsPack.Resultado)
+                        CsPack = resultadoAcao;
                 }
             }
             catch (Exception ex)
@@ -133,7 +134,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.Interfaces
 
                 // Actions that already ran are not undone.
                 CsPack.Resultado = false;
-                CsPack.MensagemErro = ex.GetExceptionMessages();
+                CsPack.MensagemErro = ex.GetExceptionMessages(CsPack.MensagemErro);
             }
 
             return CsPack;

@@ -39,10 +39,9 @@ namespace Beltaro.SP.RegistraComponentes.Core.Util
 
                     // Atributo para sobrescrever o arquivo caso ele seja somente leitura.
                     info.IsReadOnly = false;
-                    // Opening the destination with a StreamWriter truncates it to zero bytes
-                    // before the copy, so if File.Copy then fails the installed file is left empty
-                    // rather than unchanged.
-                    using (StreamWriter writer = new StreamWriter(referencia))
+                    // The destination is opened for writing in append mode, so a file that
+                    // cannot be written fails here and is left unchanged if File.Copy then fails.
+                    using (StreamWriter writer = new StreamWriter(referencia, true))
                     {
                         writer.Flush();
                         writer.Close();

@@ -36,13 +36,13 @@ namespace Beltaro.SP.RegistraComponentes.Core.Util
       // Waiting after both streams reach EOF makes ExitCode readable.
       process.WaitForExit();
 
-      // Resultado turns false only when there is stderr text and a nonzero exit code; a nonzero
-      // exit with empty stderr still counts as success.
+      // Resultado turns false on a nonzero exit code; stderr text, when there is any, is the
+      // message.
       if (!string.IsNullOrEmpty(error))
       {
         processHelpResult.MensagemErro.Add(error);
-        processHelpResult.Resultado = process.ExitCode == 0;
       }
+      processHelpResult.Resultado = process.ExitCode == 0;
 
       int exitCode = process.ExitCode;
       Console.WriteLine("output>>" + (String.IsNullOrEmpty(output) ? "(none)" : output));

@@ -22,20 +22,23 @@ namespace Beltaro.SP.RegistraComponentes.Core.TiposComponentesServicePack
 
             try
             {
-                var process = new Process();
-                process.StartInfo.FileName = Ambiente.ServicePackDir + @"\MsiFile\"+ msi.Nome;
-                process.StartInfo.Arguments = "/quiet";
-                process.Start();
-                // The installer's exit code is not read, so a failed install still returns
-                // Resultado = true; only a failure to start is reported.
-                process.WaitForExit();
+                using (var process = new Process())
+                {
+                    process.StartInfo.FileName = Ambiente.ServicePackDir + @"\MsiFile\"+ msi.Nome;
+                    process.StartInfo.Arguments = "/quiet";
+                    process.Start();
+                    // A nonzero exit code of the installer is reported like a failure to start.
+                    process.WaitForExit();
+                    if (process.ExitCode != 0)
+                        throw new Exception($"O pacote {msi.Nome} terminou com o código de saída {process.ExitCode}.");
+                }
 
                 return componenteResult;
             }
             catch (Exception ex)
             {
 
-                ex = new Exception(@"Não foi possível executar a Acão devido ao seguinte erro: " + ex.InnerException);
+                ex = new Exception(@"Não foi possível executar a Acão devido ao seguinte erro: " + (ex.InnerException ?? ex).Message);
                 componenteResult.Resultado = false;
                 componenteResult.MensagemErro = ex.GetExceptionMessages();
                 log.Error(componenteResult.MensagemErro[0].ToString());
@@ -60,16 +63,18 @@ namespace Beltaro.SP.RegistraComponentes.Core.TiposComponentesServicePack
                 ProcessStartInfo processStartInfo = new ProcessStartInfo("msiexec.exe", String.Format("/x \"{0}\" /quiet", msi.Guid));
                 processStartInfo.UseShellExecute = false;
                 processStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                var proc = Process.Start(processStartInfo);
-                // As with install, the exit code is ignored; Resultado is false only if msiexec
-                // cannot be launched.
-                proc.WaitForExit();
+                using (var proc = Process.Start(processStartInfo))
+                {
+                    // The exit code is ignored; Resultado is false only if msiexec cannot be
+                    // launched.
+                    proc.WaitForExit();
+                }
 
                 return componenteResult;
             }
             catch (Exception ex)
             {
-                ex = new Exception(@"Não foi possível executar a Acão devido ao seguinte erro: " + ex.InnerException);
+                ex = new Exception(@"Não foi possível executar a Acão devido ao seguinte erro: " + (ex.InnerException ?? ex).Message);
                 componenteResult.Resultado = false;
                 componenteResult.MensagemErro = ex.GetExceptionMessages();
                 log.Error(componenteResult.MensagemErro[0].ToString());

@@ -85,9 +85,9 @@ namespace Beltaro.SP.RegistraComponentes.Core.TiposComponentesServicePack
             }
             catch (Exception ex)
             {
-                // Only the inner exception is kept in the message; the outer exception's own text
-                // and stack are dropped, and the inner part is empty when there is none.
-                ex = new Exception(@"Não foi possível executar a Acão devido ao seguinte erro: " + ex.InnerException);
+                // The message holds the inner exception's text, or the exception's own when there
+                // is no inner one.
+                ex = new Exception(@"Não foi possível executar a Acão devido ao seguinte erro: " + (ex.InnerException ?? ex).Message);
                 componenteResult.Resultado = false;
                 componenteResult.MensagemErro = ex.GetExceptionMessages();
                 log.Error(componenteResult.MensagemErro[0].ToString());
@@ -126,7 +126,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.TiposComponentesServicePack
             }
             catch (Exception ex)
             {
-                ex = new Exception(@"Não foi possível executar a Acão devido ao seguinte erro: " + ex.InnerException);
+                ex = new Exception(@"Não foi possível executar a Acão devido ao seguinte erro: " + (ex.InnerException ?? ex).Message);
                 componenteResult.Resultado = false;
                 componenteResult.MensagemErro = ex.GetExceptionMessages();
                 log.Error(componenteResult.MensagemErro[0].ToString());
@@ -159,60 +159,59 @@ namespace Beltaro.SP.RegistraComponentes.Core.TiposComponentesServicePack
                         {
                             if (dll.Nome.ToUpper() == "BELTARO.NFCE.FOXPRO.DLL")
                             {
-                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey);
-                                // The opened subkey is not disposed; its handle stays open until
-                                // finalization.
-                                RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true);
-                                objKey.SetValue(dll.DadosRegistry.Valor, value);
+                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey).Close();
+                                // Both subkey handles are released once the value is written.
+                                using (RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true))
+                                    objKey.SetValue(dll.DadosRegistry.Valor, value);
                             }
 
                             if (dll.Nome.ToUpper() == "LINXDTEF.DLL")
                             {
-                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey);
-                                RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true);
-                                objKey.SetValue(dll.DadosRegistry.Valor, value);
+                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey).Close();
+                                using (RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true))
+                                    objKey.SetValue(dll.DadosRegistry.Valor, value);
                             }
 
                             if (dll.Nome.ToUpper() == "BELTARO.POS1985.BO.DLL")
                             {
-                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey);
-                                RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true);
-                                objKey.SetValue(dll.DadosRegistry.Valor, value);
+                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey).Close();
+                                using (RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true))
+                                    objKey.SetValue(dll.DadosRegistry.Valor, value);
                             }
 
                             if (dll.Nome.ToUpper() == "BELTARO.PROCESSAR.NOTAS.DLL")
                             {
-                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey);
-                                RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true);
-                                objKey.SetValue(dll.DadosRegistry.Valor, value);
+                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey).Close();
+                                using (RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true))
+                                    objKey.SetValue(dll.DadosRegistry.Valor, value);
                             }
 
                             if (dll.Nome.ToUpper() == "BELTARO.ETL.INTEGRATION.DLL")
                             {
-                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey);
-                                RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true);
-                                objKey.SetValue(dll.DadosRegistry.Valor, value);
+                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey).Close();
+                                using (RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true))
+                                    objKey.SetValue(dll.DadosRegistry.Valor, value);
                             }
 
                             if (dll.Nome.ToUpper() == "LINXPOS.BUSINESS.PROMOTION.DLL")
                             {
-                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey);
-                                RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true);
-                                objKey.SetValue(dll.DadosRegistry.Valor, value);
+                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey).Close();
+                                using (RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true))
+                                    objKey.SetValue(dll.DadosRegistry.Valor, value);
                             }
 
                             if (dll.Nome.ToUpper() == "BELTARO.BLOCOX.DLL")
                             {
-                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey);
-                                RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true);
-                                objKey.SetValue(dll.DadosRegistry.Valor, value);
+                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey).Close();
+                                using (RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true))
+                                    objKey.SetValue(dll.DadosRegistry.Valor, value);
                             }
 
                             if (dll.Nome.ToUpper() == "LINXMOBCOMPONENTS.DLL")
                             {
-                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey);
-                                RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true);
-                                objKey.SetValue(dll.DadosRegistry.Valor, value);
+                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey).Close();
+                                using (RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true))
+                                    objKey.SetValue(dll.DadosRegistry.Valor, value);
                             }
                         }
                     }
@@ -226,58 +225,58 @@ namespace Beltaro.SP.RegistraComponentes.Core.TiposComponentesServicePack
                         {
                             if (dll.Nome.ToUpper() == "BELTARO.NFCE.FOXPRO.DLL")
                             {
-                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey);
-                                RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true);
-                                objKey.SetValue(dll.DadosRegistry.Valor, value);
+                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey).Close();
+                                using (RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true))
+                                    objKey.SetValue(dll.DadosRegistry.Valor, value);
                             }
 
                             if (dll.Nome.ToUpper() == "LINXDTEF.DLL")
                             {
-                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey);
-                                RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true);
-                                objKey.SetValue(dll.DadosRegistry.Valor, value);
+                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey).Close();
+                                using (RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true))
+                                    objKey.SetValue(dll.DadosRegistry.Valor, value);
                             }
 
                             if (dll.Nome.ToUpper() == "BELTARO.POS1985.BO.DLL")
                             {
-                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey);
-                                RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true);
-                                objKey.SetValue(dll.DadosRegistry.Valor, value);
+                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey).Close();
+                                using (RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true))
+                                    objKey.SetValue(dll.DadosRegistry.Valor, value);
                             }
 
                             if (dll.Nome.ToUpper() == "BELTARO.PROCESSAR.NOTAS.DLL")
                             {
-                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey);
-                                RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true);
-                                objKey.SetValue(dll.DadosRegistry.Valor, value);
+                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey).Close();
+                                using (RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true))
+                                    objKey.SetValue(dll.DadosRegistry.Valor, value);
                             }
 
                             if (dll.Nome.ToUpper() == "BELTARO.ETL.INTEGRATION.DLL")
                             {
-                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey);
-                                RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true);
-                                objKey.SetValue(dll.DadosRegistry.Valor, value);
+                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey).Close();
+                                using (RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true))
+                                    objKey.SetValue(dll.DadosRegistry.Valor, value);
                             }
 
                             if (dll.Nome.ToUpper() == "LINXPOS.BUSINESS.PROMOTION.DLL")
                             {
-                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey);
-                                RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true);
-                                objKey.SetValue(dll.DadosRegistry.Valor, value);
+                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey).Close();
+                                using (RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true))
+                                    objKey.SetValue(dll.DadosRegistry.Valor, value);
                             }
 
                             if (dll.Nome.ToUpper() == "BELTARO.BLOCOX.DLL")
                             {
-                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey);
-                                RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true);
-                                objKey.SetValue(dll.DadosRegistry.Valor, value);
+                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey).Close();
+                                using (RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true))
+                                    objKey.SetValue(dll.DadosRegistry.Valor, value);
                             }
 
                             if (dll.Nome.ToUpper() == "LINXMOBCOMPONENTS.DLL")
                             {
-                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey);
-                                RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true);
-                                objKey.SetValue(dll.DadosRegistry.Valor, value);
+                                baseKey.CreateSubKey(dll.DadosRegistry.SubKey).Close();
+                                using (RegistryKey objKey = baseKey.OpenSubKey(dll.DadosRegistry.SubKey, true))
+                                    objKey.SetValue(dll.DadosRegistry.Valor, value);
                             }
                         }
                     }

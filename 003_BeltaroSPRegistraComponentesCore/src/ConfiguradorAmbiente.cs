@@ -12,7 +12,7 @@ namespace Beltaro.SP.RegistraComponentes.Core
     public class ConfiguradorAmbiente
     {
         private readonly IAmbiente _ambiente;
-        private Logger log = new Logger(false);
+        private Logger log = new Logger(true);
 
         public ConfiguradorAmbiente(IAmbiente ambiente)
         {

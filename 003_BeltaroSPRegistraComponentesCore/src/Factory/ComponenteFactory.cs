@@ -14,7 +14,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.Factory
     /// Caches one handler per type name, so repeated requests share the same instance.
     /// </summary>
     private Dictionary<string, ComponenteServices> componentesServicePack = new Dictionary<string, ComponenteServices>();
-    private Logger log = new Logger();
+    private Logger log = new Logger(true);
 
     public Int32 ObjectCount()
     {

@@ -11,7 +11,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.Interfaces
     public abstract class ComponenteServices
     {
         public Ambiente Ambiente = new Ambiente();
-        private Logger log = new Logger(append: false);
+        private Logger log = new Logger(append: true);
 
         /// <summary>
         /// Each instance re-reads the settings and the JSON. On failure the field keeps a new

@@ -16,7 +16,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.Model
         /// <summary>
         /// Logger for failures while reading or writing the environment settings.
         /// </summary>
-        Logger log = new Logger(append: false);
+        Logger log = new Logger(append: true);
         private const string DEFAULT_DIRECTORY = "Default directory";
         private const string SERVICE_PACK = "ServicePack";
         private const string USER_PROGRAMS = "UserPrograms";

@@ -14,7 +14,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.TiposComponentesServicePack
     /// </summary>
     public class DllServices : ComponenteServices
     {
-        private Logger log = new Logger(false);
+        private Logger log = new Logger(true);
         /// <summary>
         /// Holds the RegAsm option suffix built during the last Registrar call; it is overwritten
         /// each time, so concurrent calls on one instance would share it.

@@ -8,7 +8,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.TiposComponentesServicePack
 {
     public class MsiServices : ComponenteServices
     {
-        private Logger log = new Logger(false);
+        private Logger log = new Logger(true);
 
         /// <summary>
         /// Runs the package by its file name from the MsiFile folder, relying on the shell

@@ -5,7 +5,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.Util
 {
     public class AppSettingUtil
     {
-        public static Logger log = new Logger(false);
+        public static Logger log = new Logger(true);
 
         /// <summary>
         /// Leitura das chaves no config

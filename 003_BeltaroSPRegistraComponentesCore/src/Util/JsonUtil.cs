@@ -40,9 +40,8 @@ namespace Beltaro.SP.RegistraComponentes.Core.Util
     }
 
     /// <summary>
-    /// Each JsonUtil load creates a Logger with append false, which rewrites the log file with only
-    /// its header line.
+    /// Appends to the shared log file, so entries written earlier in the run are kept.
     /// </summary>
-    public static Logger log = new Logger();
+    public static Logger log = new Logger(true);
   }
 }

@@ -1,6 +1,7 @@
 using Beltaro.SP.RegistraComponentes.Core.Factory;
 using Beltaro.SP.RegistraComponentes.Core.Interfaces;
 using Beltaro.SP.RegistraComponentes.Core.Model;
+using Beltaro.SP.RegistraComponentes.Core.Util;
 using Microsoft.Win32;
 using System;
 using System.Diagnostics;
@@ -60,21 +61,31 @@ namespace Beltaro.Testes
         [Fact]
         public void CopiaQueFalhaInformaOMotivoEQuemUsaOArquivo()
         {
-            using (var sp = new ServicePack(@"{ ""EXE"": [ { ""Nome"": ""b.exe"", ""CaminhoOrigem"": ""ServicePack"", ""CaminhoDestino"": ""ServicePack\\LINXPOS"", ""Acao"": [ ""Copiar"" ] } ] }"))
+            using (var sp = new ServicePack(@"{ ""EXE"": [ { ""Nome"": ""b.exe"", ""CaminhoOrigem"": ""ServicePack"", ""CaminhoDestino"": ""ServicePack\\LINXPOS"", ""Acao"": [ ""Copiar"", ""Deletar"" ] },
+                { ""Nome"": ""b.exe"", ""CaminhoOrigem"": ""ServicePack"", ""CaminhoDestino"": ""ServicePack\\LINXPOS"", ""Acao"": [ ""Copiar"" ] } ] }"))
             {
-                var exe = sp.Configurar().Componentes.EXE[0];
-                sp.Modules("b.exe", "novo");
+                var exes = sp.Configurar().Componentes.EXE;
+                string origem = sp.Modules("b.exe", "novo");
                 string destino = sp.Modules("b.exe", "antigo", "LINXPOS");
 
                 using (new FileStream(destino, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
                 {
-                    var resultado = Servico("ExeServices").ExecutarAcao(exe);
+                    // A falha da cópia não se perde no resultado do Deletar que vem depois.
+                    var resultado = Servico("ExeServices").ExecutarAcao(exes[0]);
 
                     Assert.False(resultado.Resultado);
                     Assert.StartsWith("Não foi possível executar a Acão devido ao seguinte erro: Não foi possível copiar o arquivo: b.exe devido ao seguinte erro: ", resultado.MensagemErro[0]);
                     Assert.Contains("Os seguintes processos estão usando o arquivo: ", resultado.MensagemErro[0]);
                     Assert.Contains("Nome do processo: " + Process.GetCurrentProcess().ProcessName, resultado.MensagemErro[0]);
                 }
+
+                // Uma cópia que não consegue ler a origem deixa o destino como estava.
+                sp.Modules("b.exe", "antigo", "LINXPOS");
+                using (new FileStream(origem, FileMode.Open, FileAccess.Read, FileShare.None))
+                {
+                    Assert.False(Servico("ExeServices").ExecutarAcao(exes[1]).Resultado);
+                }
+                Assert.Equal("antigo", File.ReadAllText(destino));
             }
         }
 
@@ -97,6 +108,9 @@ namespace Beltaro.Testes
                 Assert.False(falha.Resultado);
                 Assert.Contains("RegAsm : erro", falha.MensagemErro[0]);
                 Assert.Equal(".F.", Registrado());
+
+                // Um comando que termina com erro sem escrever em stderr também falha.
+                Assert.False(new ProcessHelp().ExecuteCommand("false").Resultado);
 
                 Registry.CurrentUser.DeleteSubKey(@"Software\Beltaro Sistemas\BeltaroPOS\" + Sub);
                 saida = ServicePack.Console(() => Sucesso(servico.ExecutarAcao(dlls[1])));
@@ -126,17 +140,22 @@ namespace Beltaro.Testes
         [Fact]
         public void MsiInstalaOPacoteEDesinstalaPeloGuid()
         {
-            using (var sp = new ServicePack(@"{ ""MSI"": [ { ""Nome"": ""Pacote.msi"", ""Guid"": ""{1234-ABCD}"", ""Acao"": [ ""Instalar"", ""Desinstalar"" ] } ] }"))
+            using (var sp = new ServicePack(@"{ ""MSI"": [ { ""Nome"": ""Pacote.msi"", ""Guid"": ""{1234-ABCD}"", ""Acao"": [ ""Instalar"", ""Desinstalar"" ] },
+                { ""Nome"": ""Falho.msi"", ""Acao"": [ ""Instalar"" ] }, { ""Nome"": ""Ausente.msi"", ""Acao"": [ ""Instalar"" ] },
+                { ""Nome"": ""Pacote.msi"", ""Guid"": ""{1234-ABCD}"", ""Acao"": [ ""Desinstalar"" ] } ] }"))
             {
-                var msi = sp.Configurar().Componentes.MSI[0];
+                var msis = sp.Configurar().Componentes.MSI;
+                var servico = Servico("MsiServices");
                 string pacote = Path.Combine(sp.Pasta, "ServicePack", "MsiFile", "Pacote.msi");
                 File.WriteAllText(pacote, "#!/usr/local/bin/msiexec.exe /i\n");
-                Process.Start("chmod", $"+x \"{pacote}\"").WaitForExit();
+                string falho = Path.Combine(sp.Pasta, "ServicePack", "MsiFile", "Falho.msi");
+                File.WriteAllText(falho, "#!/bin/false\n");
+                Process.Start("chmod", $"+x \"{pacote}\" \"{falho}\"").WaitForExit();
                 string log = Path.Combine(sp.Pasta, "msiexec.log");
                 Environment.SetEnvironmentVariable("MSIEXEC_LOG", log);
                 try
                 {
-                    Sucesso(Servico("MsiServices").ExecutarAcao(msi));
+                    Sucesso(servico.ExecutarAcao(msis[0]));
                 }
                 finally
                 {
@@ -144,6 +163,24 @@ namespace Beltaro.Testes
                 }
 
                 Assert.Equal(new[] { $"msiexec: Instalando o pacote {pacote} (silencioso)", "msiexec: Removendo o produto {1234-ABCD} (silencioso)" }, File.ReadAllLines(log));
+
+                var falha = servico.ExecutarAcao(msis[1]);
+                Assert.False(falha.Resultado);
+                Assert.Contains("Falho.msi", falha.MensagemErro[0]);
+
+                // O motivo de o pacote não poder ser executado vem depois de "erro:".
+                Assert.Matches("erro: .", servico.ExecutarAcao(msis[2]).MensagemErro[0]);
+
+                string path = Environment.GetEnvironmentVariable("PATH");
+                Environment.SetEnvironmentVariable("PATH", sp.Pasta);
+                try
+                {
+                    Assert.Matches("erro: .", servico.ExecutarAcao(msis[3]).MensagemErro[0]);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("PATH", path);
+                }
             }
         }
     }

@@ -11,10 +11,11 @@ namespace Beltaro.SP.RegistraComponentes.Core.Regsvr32
         /// Registra o componente pelo regsvr32.
         /// </summary>
         /// <param name="parameters">TipoInstalacao (opção do regsvr32, pode ser vazia) e caminho do arquivo.</param>
-        public static void RegistrarComponente(string[] parameters)
+        /// <returns>O resultado da execução do regsvr32.</returns>
+        public static Model.ProcessHelpResult RegistrarComponente(string[] parameters)
         {
             string opcao = string.IsNullOrEmpty(parameters[0]) ? "" : string.Format("/{0} ", parameters[0]);
-            new ProcessHelp().ExecuteCommand(string.Format("regsvr32.exe {0}\"{1}\"", opcao, parameters[1]));
+            return new ProcessHelp().ExecuteCommand(string.Format("regsvr32.exe {0}\"{1}\"", opcao, parameters[1]));
         }
     }
 }

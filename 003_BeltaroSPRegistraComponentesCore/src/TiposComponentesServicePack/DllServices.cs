@@ -76,10 +76,14 @@ namespace Beltaro.SP.RegistraComponentes.Core.TiposComponentesServicePack
                         AtualizarComponenteNoRegistroDoWindows(dll, componenteResult.Resultado);
                         break;
                     case "REGSVR32":
-                        // regsvr32 results are not checked; the registry is always marked
-                        // successful on this branch.
-                        RegistroDllRegsvr32.RegistrarComponente(parameters);
-                        AtualizarComponenteNoRegistroDoWindows(dll, true);
+                        // The registry records the outcome of regsvr32, as on the REGASM branch.
+                        processResult = RegistroDllRegsvr32.RegistrarComponente(parameters);
+                        if (!processResult.Resultado)
+                        {
+                            componenteResult.Resultado = processResult.Resultado;
+                            componenteResult.MensagemErro = processResult.MensagemErro;
+                        }
+                        AtualizarComponenteNoRegistroDoWindows(dll, componenteResult.Resultado);
                         break;
                 }
             }

@@ -134,6 +134,12 @@ namespace Beltaro.Testes
                 string saida = ServicePack.Console(() => Sucesso(servico.ExecutarAcao(dlls[1])));
                 Assert.Contains("removido(s) do registro com sucesso", saida);
                 Assert.DoesNotContain("registrado(s)", saida);
+
+                sp.Modules("Beltaro.NFCe.FoxPro.dll", "não é um arquivo PE");
+                var falha = servico.ExecutarAcao(dlls[0]);
+                Assert.False(falha.Resultado);
+                Assert.Contains("não é um arquivo executável do Windows", falha.MensagemErro[0]);
+                Assert.Equal(".F.", Registrado());
             }
         }
 

@@ -1,6 +1,5 @@
 namespace Beltaro.SP.RegistraComponentes.Core.Model
 {
-    using Environments = System.Environment;
     using Util;
     using System;
     using System.IO;
@@ -86,7 +85,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.Model
                 // JSON and throws when it is empty.
                 ServicePackJson = (AppSettingUtil.ReadSetting("ServicePackJson") ?? "");
 
-                Componentes = RetornarComponentes(ServicePackJson) ?? null;
+                Componentes = RetornarComponentes(ServicePackJson);
 
                 // The result carries a copy of these values. ApplicationName is not copied, so it
                 // is null on the returned instance.
@@ -203,12 +202,12 @@ namespace Beltaro.SP.RegistraComponentes.Core.Model
             // 64-bit processes, and 32-bit processes on 64-bit Windows where WOW64 sets
             // PROCESSOR_ARCHITEW6432, use the x86 Common Files folder. A 32-bit OS has only one
             // Common Files folder.
-            if (IntPtr.Size == 8 || !string.IsNullOrEmpty(Environments.GetEnvironmentVariable("PROCESSOR_ARCHITEW6432")))
+            if (IntPtr.Size == 8 || !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("PROCESSOR_ARCHITEW6432")))
             {
-                return Environments.GetFolderPath(Environments.SpecialFolder.CommonProgramFilesX86);
+                return Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFilesX86);
             }
             else
-                return Environments.GetFolderPath(Environments.SpecialFolder.CommonProgramFiles);
+                return Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles);
         }
 
 

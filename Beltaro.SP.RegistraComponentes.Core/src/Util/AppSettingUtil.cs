@@ -20,7 +20,6 @@ namespace Beltaro.SP.RegistraComponentes.Core.Util
                 // host process's own config file.
                 string mapping = Assembly.GetExecutingAssembly().Location;
                 System.Configuration.Configuration config = ConfigurationManager.OpenExeConfiguration(mapping);
-                string mapPath = config.HasFile ? config.FilePath : "";
                 KeyValueConfigurationCollection settings = config.AppSettings.Settings;
                 // A missing key and a null value both return "Not Found", so a stored "Not Found"
                 // looks the same to callers.
@@ -42,7 +41,6 @@ namespace Beltaro.SP.RegistraComponentes.Core.Util
             {
                 string mapping = Assembly.GetExecutingAssembly().Location;
                 System.Configuration.Configuration config = ConfigurationManager.OpenExeConfiguration(mapping);
-                string mapPath = config.HasFile ? config.FilePath : "";
                 KeyValueConfigurationCollection settings = config.AppSettings.Settings;
 
                 if (settings[key] == null)

@@ -2,7 +2,6 @@ namespace Beltaro.SP.RegistraComponentes.Core.Util
 {
   using System;
   using System.IO;
-  using System.Reflection;
 
   public class JsonUtil
   {
@@ -20,8 +19,6 @@ namespace Beltaro.SP.RegistraComponentes.Core.Util
 
       try
       {
-        var asm = Assembly.GetExecutingAssembly();
-
         // Returns on the first match; enumeration order decides which file wins when several
         // match.
         foreach (var file in Directory.EnumerateFiles(directory, "*ServicePackComponentes.json"))

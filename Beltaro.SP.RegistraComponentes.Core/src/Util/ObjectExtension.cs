@@ -23,8 +23,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.Util
       {
         string value = element.Value;
         // Null or empty values both come back as an empty string, the same as a missing key.
-        string ss = (!string.IsNullOrEmpty(value)) ? value : string.Empty;
-        return ss;
+        return (!string.IsNullOrEmpty(value)) ? value : string.Empty;
       }
       return string.Empty;
     } // End Function GetAppSetting

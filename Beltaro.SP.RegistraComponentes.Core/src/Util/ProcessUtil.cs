@@ -7,8 +7,6 @@ namespace Beltaro.SP.RegistraComponentes.Core.Util
 
   public class ProcessUtil
   {
-    private List<Process> LastProcessList;
-
     /// <summary>
     /// Values from the Restart Manager API; the name lengths are sized one larger below for the
     /// terminating null.

@@ -37,7 +37,7 @@ namespace Beltaro.SP.RegistraComponentes.Core
                 retorno.Resultado = false;
                 retorno.MensagemErro = e.GetExceptionMessages();
                 // Only the first collected message is logged. The full list stays in the result.
-                log.Error(retorno.MensagemErro[0].ToString());
+                log.Error(retorno.MensagemErro[0]);
             }
 
             return retorno;
@@ -58,7 +58,7 @@ namespace Beltaro.SP.RegistraComponentes.Core
             {
                 retorno.Resultado = false;
                 retorno.MensagemErro = e.GetExceptionMessages();
-                log.Error(retorno.MensagemErro[0].ToString());
+                log.Error(retorno.MensagemErro[0]);
             }
 
             return retorno;

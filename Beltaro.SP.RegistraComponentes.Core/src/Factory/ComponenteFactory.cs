@@ -68,7 +68,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.Factory
         retorno.MensagemErro = ex.GetExceptionMessages();
         // Exception messages are never empty, so MensagemErro always holds at least one entry here
         // and [0] is safe.
-        log.Error(retorno.MensagemErro[0].ToString());
+        log.Error(retorno.MensagemErro[0]);
       }
 
       return retorno;

@@ -50,7 +50,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.Interfaces
                 ex = new Exception($"Não foi possível executar a Acão devido ao seguinte erro: {ex.Message}.");
                 result.Resultado = false;
                 result.MensagemErro = ex.GetExceptionMessages();
-                log.Error(result.MensagemErro[0].ToString());
+                log.Error(result.MensagemErro[0]);
             }
 
           return result;
@@ -78,7 +78,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.Interfaces
                 ex = new Exception($"Não foi possível executar a Acão devido ao seguinte erro: {ex.Message}.");
                 result.Resultado = false;
                 result.MensagemErro = ex.GetExceptionMessages();
-                log.Error(result.MensagemErro[0].ToString());
+                log.Error(result.MensagemErro[0]);
             }
 
             return result;

@@ -107,7 +107,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.Model
                 // using it.
                 result.Resultado = false;
                 result.MensagemErro = ex.GetExceptionMessages();
-                log.Error(result.MensagemErro[0].ToString());
+                log.Error(result.MensagemErro[0]);
             }
             return result;
         }
@@ -163,7 +163,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.Model
             {
                 result.Resultado = false;
                 result.MensagemErro = ex.GetExceptionMessages();
-                log.Error(result.MensagemErro[0].ToString());
+                log.Error(result.MensagemErro[0]);
             }
             return result;
         }

@@ -94,7 +94,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.TiposComponentesServicePack
                 ex = new Exception(@"Não foi possível executar a Acão devido ao seguinte erro: " + (ex.InnerException ?? ex).Message);
                 componenteResult.Resultado = false;
                 componenteResult.MensagemErro = ex.GetExceptionMessages();
-                log.Error(componenteResult.MensagemErro[0].ToString());
+                log.Error(componenteResult.MensagemErro[0]);
             }
             return componenteResult;
         }
@@ -133,7 +133,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.TiposComponentesServicePack
                 ex = new Exception(@"Não foi possível executar a Acão devido ao seguinte erro: " + (ex.InnerException ?? ex).Message);
                 componenteResult.Resultado = false;
                 componenteResult.MensagemErro = ex.GetExceptionMessages();
-                log.Error(componenteResult.MensagemErro[0].ToString());
+                log.Error(componenteResult.MensagemErro[0]);
             }
             return componenteResult;
 
@@ -290,7 +290,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.TiposComponentesServicePack
             {
                 componenteResult.Resultado = false;
                 componenteResult.MensagemErro = ex.GetExceptionMessages();
-                log.Error(componenteResult.MensagemErro[0].ToString());
+                log.Error(componenteResult.MensagemErro[0]);
             }
             return componenteResult;
         }

@@ -41,7 +41,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.TiposComponentesServicePack
                 ex = new Exception(@"Não foi possível executar a Acão devido ao seguinte erro: " + (ex.InnerException ?? ex).Message);
                 componenteResult.Resultado = false;
                 componenteResult.MensagemErro = ex.GetExceptionMessages();
-                log.Error(componenteResult.MensagemErro[0].ToString());
+                log.Error(componenteResult.MensagemErro[0]);
 
                 return componenteResult;
             }
@@ -77,7 +77,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.TiposComponentesServicePack
                 ex = new Exception(@"Não foi possível executar a Acão devido ao seguinte erro: " + (ex.InnerException ?? ex).Message);
                 componenteResult.Resultado = false;
                 componenteResult.MensagemErro = ex.GetExceptionMessages();
-                log.Error(componenteResult.MensagemErro[0].ToString());
+                log.Error(componenteResult.MensagemErro[0]);
 
                 return componenteResult;
             }

@@ -49,10 +49,8 @@ namespace Beltaro.SP.RegistraComponentes.Core.Util
       logger.Info("output>>" + (String.IsNullOrEmpty(output) ? "(none)" : output));
       Console.WriteLine("error>>" + (String.IsNullOrEmpty(error) ? "(none)" : error));
       logger.Info("error>>" + (String.IsNullOrEmpty(error) ? "(none)" : error));
-      // The second argument acts as a format argument; the text has no placeholder, so
-      // "ExecuteCommand" is never printed.
-      Console.WriteLine("ExitCode: " + exitCode.ToString(), "ExecuteCommand");
-      logger.Info(String.Format("ExitCode: " + exitCode.ToString(), "ExecuteCommand"));
+      Console.WriteLine("ExitCode: " + exitCode.ToString());
+      logger.Info("ExitCode: " + exitCode.ToString());
       process.Close();
 
       return processHelpResult;

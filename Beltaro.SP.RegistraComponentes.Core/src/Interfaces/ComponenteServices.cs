@@ -100,7 +100,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.Interfaces
 
             string acao = string.Empty;
 
-            var CsPack = new ComponenteServicePackResult
+            var result = new ComponenteServicePackResult
             {
                 Resultado = true,
                 ComponenteServicePack = this
@@ -108,7 +108,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.Interfaces
             try
             {
                 // Actions run in list order. Copiar reports its own failures without throwing, so
-                // CsPack keeps the first failed result and a later success does not hide it.
+                // result keeps the first failed result and a later success does not hide it.
                 foreach (var acaoItem in objeto.Acao)
                 {
                     acao = (string)acaoItem;
@@ -122,8 +122,8 @@ namespace Beltaro.SP.RegistraComponentes.Core.Interfaces
                     var metodo = tipo.GetMethod(acao);
 
                     var resultadoAcao = (ComponenteServicePackResult)metodo.Invoke(this, new object[] { objeto });
-                    if (CsPack.Resultado)
-                        CsPack = resultadoAcao;
+                    if (result.Resultado)
+                        result = resultadoAcao;
                 }
             }
             catch (Exception ex)
@@ -133,11 +133,11 @@ namespace Beltaro.SP.RegistraComponentes.Core.Interfaces
                 ex = new Exception($"Não foi possível executar a Acão : {acao} devido ao seguinte erro: {ex.InnerException}. Verifique se a acao informada existe no arquivo ServicePackComponentes.json");
 
                 // Actions that already ran are not undone.
-                CsPack.Resultado = false;
-                CsPack.MensagemErro = ex.GetExceptionMessages(CsPack.MensagemErro);
+                result.Resultado = false;
+                result.MensagemErro = ex.GetExceptionMessages(result.MensagemErro);
             }
 
-            return CsPack;
+            return result;
         }
     }
 }

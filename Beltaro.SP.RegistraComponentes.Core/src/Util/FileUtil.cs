@@ -1,7 +1,5 @@
-using Beltaro.SP.RegistraComponentes.Core.Util;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.IO;
 using Beltaro.SP.RegistraComponentes.Core.Model;
 using System.Diagnostics;
@@ -33,15 +31,13 @@ namespace Beltaro.SP.RegistraComponentes.Core.Util
                 // Verifica se os arquivos existem.
                 if (FileUtil.ArquivoExiste(caminhoOrigem) && FileUtil.ArquivoExiste(caminhoDestino))
                 {
-                    // String usada como referência para os caminhos completos de arquivo.
-                    string referencia = caminhoDestino;
-                    FileInfo info = new FileInfo(referencia);
+                    FileInfo info = new FileInfo(caminhoDestino);
 
                     // Atributo para sobrescrever o arquivo caso ele seja somente leitura.
                     info.IsReadOnly = false;
                     // The destination is opened for writing in append mode, so a file that
                     // cannot be written fails here and is left unchanged if File.Copy then fails.
-                    using (StreamWriter writer = new StreamWriter(referencia, true))
+                    using (StreamWriter writer = new StreamWriter(caminhoDestino, true))
                     {
                         writer.Flush();
                         writer.Close();

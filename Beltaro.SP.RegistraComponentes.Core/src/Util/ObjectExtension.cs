@@ -174,7 +174,7 @@ namespace Beltaro.SP.RegistraComponentes.Core.Util
           else
             response.EnsureSuccessStatusCode();
 
-          responseString = RemoverAcentos(responseString) ?? "";
+          responseString = RemoverAcentos(responseString);
           return responseString;
         }
         catch (Exception ex)

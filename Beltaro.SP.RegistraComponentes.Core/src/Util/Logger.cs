@@ -10,10 +10,6 @@ namespace Beltaro.SP.RegistraComponentes.Core.Util
   /// </summary>
   public class Logger
   {
-    /// <summary>
-    /// Values run from zero upward, so TRACE is 0 and these cannot be combined as bit flags.
-    /// </summary>
-    [Flags]
     private enum LogLevel { TRACE, INFO, DEBUG, WARNING, ERROR, FATAL };
 
     private string DatetimeFormat;
@@ -139,20 +135,13 @@ namespace Beltaro.SP.RegistraComponentes.Core.Util
     /// <param name="text">The final log text.</param>
     private void WriteLine(string text, bool append = true)
     {
-      try
+      // A writer is opened and closed per line, so each entry is flushed at once but concurrent
+      // writers may collide on the file.
+      using (StreamWriter outputFile = new StreamWriter(Filename, append, Encoding.UTF8))
       {
-        // A writer is opened and closed per line, so each entry is flushed at once but concurrent
-        // writers may collide on the file.
-        using (StreamWriter outputFile = new StreamWriter(Filename, append, Encoding.UTF8))
-        {
-          // An empty string still opens the file, which truncates it when append is false.
-          if (text != "")
-            outputFile.WriteLine(text);
-        }
-      }
-      catch
-      {
-        throw;
+        // An empty string still opens the file, which truncates it when append is false.
+        if (text != "")
+          outputFile.WriteLine(text);
       }
     }
   }

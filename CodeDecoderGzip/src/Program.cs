@@ -27,7 +27,7 @@ namespace CodeDecoderGzip
                 if (compress)
                 {
                     string xmlContent = File.ReadAllText(inputFilePath);
-                    result = EncodeToZIP(xmlContent);
+                    result = EncodeToGzip(xmlContent);
                 }
                 else
                 {
@@ -45,7 +45,7 @@ namespace CodeDecoderGzip
             }
         }
 
-        public static string EncodeToZIP(string toEncode)
+        public static string EncodeToGzip(string toEncode)
         {
             byte[] bitInformation = Encoding.UTF8.GetBytes(toEncode);
 
@@ -74,7 +74,7 @@ namespace CodeDecoderGzip
                 using (GZipStream innerZip = new GZipStream(ms, CompressionMode.Decompress))
                 {
                     // StreamReader defaults to UTF-8 with BOM detection, matching the UTF-8 bytes
-                    // EncodeToZIP writes.
+                    // EncodeToGzip writes.
                     using (StreamReader sr = new StreamReader(innerZip))
                     {
                         textoConvertido = sr.ReadToEnd();
